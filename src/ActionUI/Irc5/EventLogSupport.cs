@@ -1,0 +1,6 @@
+namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
+{
+    class EventLogSupport
+    {
+    }
+}
