@@ -87,7 +87,7 @@ namespace RobotStudio.FleetManagement.Addin {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Could not find controller {ControllerId}.
+        ///   Looks up a localized string similar to Could not find controller {0}.
         /// </summary>
         internal static string CouldNotFindController {
             get {
