@@ -65,10 +65,10 @@ namespace RobotStudio.FleetManagement.Core
 		}
 
 		/// <summary>
-		/// True for a controller path whose remainder after the root is either empty or a '/'
+		/// True for a controller path whose remainder after the root is empty, a lone '/', or a '/'
 		/// followed by one or more segments separated by '/', where no segment is empty or holds a
-		/// character invalid in a file name. So "{SystemHome}" and "ctrl:/BACKUP/a" pass, while
-		/// "{SystemHome}BACKUP", "ctrl:/", "ctrl://a" and "ctrl:/a/" fail.
+		/// character invalid in a file name. So "{SystemHome}", "ctrl:/" and "ctrl:/BACKUP/a" pass,
+		/// while "{SystemHome}BACKUP", "ctrl://a" and "ctrl:/a/" fail.
 		/// </summary>
 		public static bool IsValidControllerPath(string path)
 		{
@@ -78,7 +78,7 @@ namespace RobotStudio.FleetManagement.Core
 				return false;
 			}
 			var rest = path.Substring(root.Length);
-			if (rest.Length == 0)
+			if (rest.Length == 0 || rest == "/")
 			{
 				return true;
 			}

@@ -1,4 +1,4 @@
-using DRAVEVIOInternal.UiUASAdmin;
+using ABBInternal.UiUASAdmin;
 using RobotStudio.API.Internal;
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Security;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using DRAVEVIOInternal.GUISupport;
+using ABBInternal.GUISupport;
 using Control = System.Windows.Controls.Control;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
 using TextBox = System.Windows.Controls.TextBox;

@@ -1,13 +1,8 @@
 using ABB.Robotics.RobotStudio.Controllers;
 using ABB.Robotics.RobotStudio.Diagnostics;
-using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Environment;
-using ABB.Robotics.RobotStudio.Stations;
-using ABB.Robotics.RobotStudio.UI.Pages;
-using ABB.Robotics.RobotStudio.UI.UIServices;
 using ABBInternal.GUISupport;
-using ABBInternal.RobotStudio.UI.Controller;
 using RobotStudio.FleetManagement.Addin.DeviceLists;
 using RobotStudio.FleetManagement.Addin.Jobs;
 using RobotStudio.FleetManagement.Core.Communication;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Project;
-using ABB.Robotics.RobotStudio.UI;
 using ABBInternal.GUISupport;
 
 using RobotStudio.FleetManagement.Addin.DeviceLists;

@@ -1,5 +1,4 @@
 using ABB.Robotics.RobotStudio.Environment;
-using ABB.Robotics.RobotStudio.Stations;
 using ABBInternal.GUISupport;
 using RobotStudio.FleetManagement.Core.Communication;
 using System;
@@ -128,7 +127,7 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 				case "FleetManagement.ExecuteJob":
 					if (_jobModel.Validate(true))
 					{
-						e.CompletionTask = RunJob(JobExecutionStage.Run);
+						e.CompletionTask = RunJob(JobExecutionStage.Execute);
 					}
 					break;
 				case "FleetManagement.PauseJob":
@@ -148,9 +147,9 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 
 		private async Task RunJob(JobExecutionStage stage)
 		{
-			if (stage == JobExecutionStage.Run)
+			if (stage == JobExecutionStage.Execute)
 			{
-				var result = ShellTaskDialog.ShowQuestionYesNo(Resource.ExecuteQuestion);
+				var result = ShellTaskDialog.ShowQuestionYesNo(string.Format(Resource.ExecuteQuestion, _jobModel.GetJobName(), _jobModel.Devices.Count));
 				if (result != System.Windows.Forms.DialogResult.Yes)
 				{
 					return;

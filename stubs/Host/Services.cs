@@ -3,6 +3,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using ABB.Robotics.RobotStudio;
+using ABB.Robotics.RobotStudio.Controllers;
 
 namespace RobotStudio.API.Internal
 {
@@ -85,6 +88,28 @@ namespace RobotStudio.UI.Controller
 		public static string[] GetTimeZoneNames()
 		{
 			return TimeZoneInfo.GetSystemTimeZones().Select(t => t.Id).ToArray();
+		}
+	}
+}
+
+namespace RobotStudio.UI.Controller.Commands
+{
+	public static class ConnectController
+	{
+		/// <summary>
+		/// Connects the host to the controller with this system id, found on the network; the
+		/// host's controller view is not part of this stand-in, so the outcome goes to the log.
+		/// </summary>
+		public static Task<bool> TryConnect(Guid systemId)
+		{
+			return Task.Run(() =>
+			{
+				var controller = NetworkScanner.Scan().FirstOrDefault(c => c.SystemId == systemId);
+				Logger.AddMessage(controller != null ?
+					new LogMessage("Connected to controller " + controller.NetworkAddress, LogMessageSeverity.Information) :
+					new LogMessage("Could not connect to controller " + systemId, LogMessageSeverity.Error));
+				return controller != null;
+			});
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace RobotStudio.FleetManagement.Tests
 		[InlineData("{ControllerRoot}/BACKUP/{SystemName}_20240307", true)]
 		[InlineData("/home/u/BACKUP", false)]
 		[InlineData("{ControllerRoot}BACKUP", false)]
-		[InlineData("ctrl:/", false)]
+		[InlineData("ctrl:/", true)]
 		[InlineData("{ControllerTemp}//a", false)]
 		[InlineData("{ControllerTemp}/a/", false)]
 		[InlineData("{SystemHome}/a\0b", false)]

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows.Forms;
-using DRAVEVIOInternal.GUISupport;
+using ABBInternal.GUISupport;
 using RobotStudio.API.Internal;
 using RobotStudio.FleetManagement.Core;
 

@@ -56,7 +56,7 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
             DefineParameter("IgnoreWhiteSpace", IgnoreWhiteSpace.ToString(), false);
             DefineParameter("IgnoreBackInfo", IgnoreBackInfo.ToString(), false);
 
-            Parameters["IgnoreComments"] = bool.FalseString;
+            Parameters["IgnoreComments"] = IgnoreComments.ToString();
             Parameters["IgnorePersVariables"] = IgnorePersVariables.ToString();
             Parameters["IgnoreCase"] = IgnoreCase.ToString();
             Parameters["IgnoreWhiteSpace"] = IgnoreWhiteSpace.ToString();

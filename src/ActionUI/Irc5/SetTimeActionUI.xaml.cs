@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
-using DRAVEVIOInternal.GUISupport;
+using ABBInternal.GUISupport;
 using RobotStudio.FleetManagement.Core;
 
 namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5

@@ -2,8 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using DRAVEVIOInternal.GUISupport;
-using DRAVEVIOInternal.UiUASAdmin;
+using ABBInternal.GUISupport;
+using ABBInternal.UiUASAdmin;
 using RobotStudio.API.Internal;
 
 namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
