@@ -42,7 +42,7 @@ namespace RobotStudio.FleetManagement.Addin
 		{
 			if (!UIEnvironment.Windows.Any(w => w.Control is HistoryBrowser))
 			{
-				UIEnvironment.Windows.Add(new ToolWindow("FleetManagement.History", new HistoryBrowser(), Resource.HistoryBrowserCaption));
+				UIEnvironment.Windows.Add(new ToolWindow(new HistoryBrowser(), Resource.HistoryBrowserCaption));
 			}
 		}
 	}

@@ -56,7 +56,6 @@ namespace RobotStudio.FleetManagement.Addin.DeviceLists
 			}
 			catch (Exception)
 			{
-				Devices.Clear();
 				Logger.AddMessage(new LogMessage(string.Format(Resource.CouldNotOpenFile, _deviceListPath), LogMessageSeverity.Error));
 			}
 		}

@@ -241,14 +241,11 @@ namespace ABB.Robotics.RobotStudio.Environment
 
 	public class ToolWindow : Window
 	{
-		public ToolWindow(string id, Control control, string caption)
+		public ToolWindow(Control control, string caption)
 		{
-			Id = id;
 			Control = control;
 			Caption = caption;
 		}
-
-		public string Id { get; private set; }
 	}
 
 	public class StatusBar

@@ -201,21 +201,16 @@ namespace ABBInternal.GUISupport
 	/// </summary>
 	public class TreeNode : ViewModelBase
 	{
-		private string _caption;
 		private bool _isSelected;
 
 		public TreeNode(string caption, object tag)
 		{
-			_caption = caption;
+			Caption = caption;
 			Tag = tag;
 			Children = new ObservableCollection<TreeNode>();
 		}
 
-		public string Caption
-		{
-			get { return _caption; }
-			set { _caption = value; Notify("Caption"); }
-		}
+		public string Caption { get; private set; }
 
 		public object Tag { get; private set; }
 

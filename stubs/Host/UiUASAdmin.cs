@@ -67,20 +67,21 @@ namespace ABBInternal.UiUASAdmin
 		public List<string> Grants { get; set; }
 	}
 
+	/// <summary>
+	/// Reads the users and groups files; the flag the add-in passes changes nothing here.
+	/// </summary>
 	public class XmlImport
 	{
-		public List<UasUser> LoadUsers(string path, bool includeDisabled)
+		public List<UasUser> LoadUsers(string path, bool fromPackage)
 		{
 			return XDocument.Load(path).Root.Elements("User")
-				.Where(u => includeDisabled || (string)u.Attribute("Disabled") != "true")
 				.Select(u => new UasUser { Name = (string)u.Attribute("Name"), Groups = u.Elements("Group").Select(g => g.Value).ToList() })
 				.ToList();
 		}
 
-		public List<UasGroup> LoadGroups(string path, bool includeDisabled)
+		public List<UasGroup> LoadGroups(string path, bool fromPackage)
 		{
 			return XDocument.Load(path).Root.Elements("Group")
-				.Where(g => includeDisabled || (string)g.Attribute("Disabled") != "true")
 				.Select(g => new UasGroup { Name = (string)g.Attribute("Name"), Grants = g.Elements("Grant").Select(x => x.Value).ToList() })
 				.ToList();
 		}
