@@ -112,9 +112,7 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI
 				Parameters[kv.Key] = kv.Value;
 			}
 
-			// Hack to refresh bindings...
-			DataContext = null;
-			DataContext = Parameters;
+			RefreshBindings();
 		}
 
 		protected void RefreshBindings()

@@ -35,8 +35,8 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 
 			Caption = Resource.JobWindowCaption;
 
-			// These handlers are only attached, so each JobWindow instance adds its own set to the
-			// shared buttons.
+			// Each JobWindow instance adds its own set of handlers to the shared buttons; they answer
+			// only while this window is the host's active document window.
 			Subscribe("FleetManagement.VerifyJob");
 			Subscribe("FleetManagement.ExecuteJob");
 			Subscribe("FleetManagement.PauseJob");
@@ -64,6 +64,10 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 
 		private void btn_TrackCommandBarControl(object sender, TrackCommandBarControlEventArgs e)
 		{
+			if (UIEnvironment.ActiveDocumentWindow != this)
+			{
+				return;
+			}
 			// While cancelling, every command reports the cancel reason before the per-command
 			// checks run.
 			if (IsCancelling)
@@ -77,7 +81,7 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 				case "FleetManagement.ExecuteJob":
 					if (!_jobModel.Validate(false))
 					{
-						e.DisabledReason = Resource.JobDisabledReason;
+						e.DisabledReason = string.Format(Resource.JobDisabledReason, CommandBarButton.FromID(e.Id).Caption);
 					}
 					break;
 				case "FleetManagement.PauseJob":
@@ -93,6 +97,10 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 
 		private void btn_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
 		{
+			if (UIEnvironment.ActiveDocumentWindow != this)
+			{
+				return;
+			}
 			switch (e.Id)
 			{
 				case "FleetManagement.VerifyJob":
@@ -116,6 +124,10 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 
 		private void btn_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
 		{
+			if (UIEnvironment.ActiveDocumentWindow != this)
+			{
+				return;
+			}
 			switch (e.Id)
 			{
 				case "FleetManagement.VerifyJob":

@@ -296,6 +296,14 @@ namespace ABB.Robotics.RobotStudio.Environment
 
 		public static StatusBar StatusBar { get; } = new StatusBar();
 
+		/// <summary>
+		/// The window of the selected tab, or null when that is not a document window.
+		/// </summary>
+		public static DocumentWindow ActiveDocumentWindow
+		{
+			get { return _tabs?.SelectedTab?.Tag as DocumentWindow; }
+		}
+
 		public static Form MainWindow
 		{
 			get
