@@ -247,6 +247,10 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
             catch
             {
             }
+            // The channel factory and the callback host are aborted, not closed: the runner may be
+            // gone, and a close would wait out its timeout or throw on a faulted channel.
+            _factory.Abort();
+            _callbackHost.Abort();
             _cancelling = false;
             // Devices still Scheduled or Running in this host's stage are set to Aborted, so an
             // interrupted run leaves no device waiting; finished results are kept.

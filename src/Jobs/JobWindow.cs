@@ -36,12 +36,23 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 			Caption = Resource.JobWindowCaption;
 
 			// Each JobWindow instance adds its own set of handlers to the shared buttons; they answer
-			// only while this window is the host's active document window.
+			// only while this window is the host's active document window, and are removed when
+			// the window closes.
 			Subscribe("FleetManagement.VerifyJob");
 			Subscribe("FleetManagement.ExecuteJob");
 			Subscribe("FleetManagement.PauseJob");
 			Subscribe("FleetManagement.ResumeJob");
 			Subscribe("FleetManagement.CancelJob");
+			Closed += JobWindow_Closed;
+		}
+
+		private void JobWindow_Closed(object sender, EventArgs e)
+		{
+			Unsubscribe("FleetManagement.VerifyJob");
+			Unsubscribe("FleetManagement.ExecuteJob");
+			Unsubscribe("FleetManagement.PauseJob");
+			Unsubscribe("FleetManagement.ResumeJob");
+			Unsubscribe("FleetManagement.CancelJob");
 		}
 
 		public JobViewModel Model { get { return _jobModel; } }
@@ -52,6 +63,14 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 			button.UpdateCommandUI += new UpdateCommandUIEventHandler(btn_UpdateCommandUI);
 			button.ExecuteCommand += new ExecuteCommandEventHandler(btn_ExecuteCommand);
 			button.TrackCommandBarControl += new TrackCommandBarControlEventHandler(btn_TrackCommandBarControl);
+		}
+
+		private void Unsubscribe(string id)
+		{
+			CommandBarButton button = CommandBarButton.FromID(id);
+			button.UpdateCommandUI -= new UpdateCommandUIEventHandler(btn_UpdateCommandUI);
+			button.ExecuteCommand -= new ExecuteCommandEventHandler(btn_ExecuteCommand);
+			button.TrackCommandBarControl -= new TrackCommandBarControlEventHandler(btn_TrackCommandBarControl);
 		}
 
 		private bool IsCancelling
@@ -143,8 +162,8 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
 					}
 					break;
 				case "FleetManagement.PauseJob":
-					// _host is non-null here only because UpdateCommandUI disables these commands
-					// unless a job is running.
+					// _host is non-null here only because just the active window answers, and its
+					// UpdateCommandUI disables these commands unless its job is running.
 					_host.IsPaused = true;
 					break;
 				case "FleetManagement.ResumeJob":

@@ -229,6 +229,16 @@ namespace ABB.Robotics.RobotStudio.Environment
 		public Control Control { get; set; }
 
 		public string Caption { get; set; }
+
+		/// <summary>
+		/// Raised after the window is closed and removed from the host.
+		/// </summary>
+		public event EventHandler Closed;
+
+		internal void OnClosed()
+		{
+			Closed?.Invoke(this, EventArgs.Empty);
+		}
 	}
 
 	public class DocumentWindow : Window
@@ -363,6 +373,7 @@ namespace ABB.Robotics.RobotStudio.Environment
 			if (window != null && !(window is DocumentWindow && ((DocumentWindow)window).Locked))
 			{
 				Windows.Remove(window);
+				window.OnClosed();
 			}
 		}
 
