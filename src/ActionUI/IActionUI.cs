@@ -1,16 +1,5 @@
-using ABBInternal.UiUASAdmin;
-using RobotStudio.API.Internal;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Diagnostics.CodeAnalysis;
-using System.Security;
-using System.Windows.Controls;
-using System.Windows.Forms;
-using ABBInternal.GUISupport;
-using Control = System.Windows.Controls.Control;
-using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
-using TextBox = System.Windows.Controls.TextBox;
 
 namespace RobotStudio.FleetManagement.Addin.ActionUI
 {
