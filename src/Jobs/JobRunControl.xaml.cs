@@ -157,15 +157,15 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
         {
             // Each pass waits 100 ms, so 150 passes give the runner about 15 seconds to report
             // Initialized before the timeout.
-            int secs = 0;
-            while (secs < 150)
+            int passes = 0;
+            while (passes < 150)
             {
                 if (_serviceRunning)
                 {
                     return;
                 }
                 await Task.Delay(100);
-                secs++;
+                passes++;
             }
             throw new TimeoutException("JobRunner did not start");
         }

@@ -16,8 +16,8 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
 		/// </summary>
 		public BackupActionUI()
 		{
-			var doucumentsBackup = System.IO.Path.Combine(AppConfiguration.GetDocumentFolder(FolderType.MyDocuments, false), "Backup_{Date}_{Time}");
-			DefineParameter("BackupRootPath", doucumentsBackup, false);
+			var documentsBackup = System.IO.Path.Combine(AppConfiguration.GetDocumentFolder(FolderType.MyDocuments, false), "Backup_{Date}_{Time}");
+			DefineParameter("BackupRootPath", documentsBackup, false);
 			DefineParameter("BackupName", "{SystemName}_{Date}", false);
 			DefineParameter("Overwrite", "True", false);
 

@@ -122,7 +122,7 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
 
             rootPath = TemplateFilter.ReplaceDateTimeStrings(dict["CompareFolderRootPath2"], DateTime.Now);
             backupName = dict["CompareFolderName2"];
-            if (!ValidatePath(extended, rootPath, backupName, Header2_1))
+            if (!ValidatePath(extended, rootPath, backupName, Header2_2))
             {
                 return false;
             }
