@@ -112,8 +112,7 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI
             }
             foreach (var r in replacements)
             {
-                var t = r;
-                e.AddItem(t, r);
+                e.AddItem(r, r);
             }
             if (Replacements.HasFlag(ReplacementScope.Controller))
             {

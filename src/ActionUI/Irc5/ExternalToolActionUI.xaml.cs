@@ -49,15 +49,13 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
         public override bool ValidateCore(bool extended)
         {
             var p = Parameters["ToolPath"];
-            bool b1 = !string.IsNullOrEmpty(p) && System.IO.File.Exists(p);
-            if (!b1)
+            if (string.IsNullOrEmpty(p) || !File.Exists(p))
             {
                 return false;
             }
             // Timeout must parse as an int from 0 to 999999: "600" passes, "-1" and "1000000"
             // fail.
-            bool b2 = int.TryParse(Parameters["Timeout"], out int x) && x >= 0 && x < 1000000;
-            if (!b2)
+            if (!(int.TryParse(Parameters["Timeout"], out int x) && x >= 0 && x < 1000000))
             {
                 return false;
             }
