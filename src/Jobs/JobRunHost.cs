@@ -104,8 +104,7 @@ namespace RobotStudio.FleetManagement.Addin.Jobs
             // The folder name is a timestamp, job name and stage, for example
             // 20240101-120000.MyJob.Verify.
             string logDirectory = Path.Combine(
-                AppConfiguration.LocalAppDataDirectory,
-                "Jobs",
+                RecentJobs.JobsFolder,
                 $"{DateTime.Now.ToString("yyyyMMdd-HHmmss")}.{jobName}.{_stage}");
 
             Directory.CreateDirectory(logDirectory);

@@ -146,23 +146,23 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
             _updating = true;
             if (item.IsChecked)
             {
-                if (item.Domain == -1)
+                if (item.Domain == (int)RobEventLogDomain.All)
                 {
                     // Uncheck all but 'All'
-                    foreach (var other in _domains.Where(d => d.Domain != -1))
+                    foreach (var other in _domains.Where(d => d.Domain != (int)RobEventLogDomain.All))
                     {
                         other.IsChecked = false;
                     }
                 }
-                else if (item.Domain == 0)
+                else if (item.Domain == (int)RobEventLogDomain.Common)
                 {
                     // Uncheck all but Common, Internal and CFG
-                    foreach (var other in _domains.Where(d => d.Domain != 0 && d.Domain != 10 && d.Domain != 12))
+                    foreach (var other in _domains.Where(d => d.Domain != (int)RobEventLogDomain.Common && d.Domain != (int)RobEventLogDomain.Internal && d.Domain != (int)RobEventLogDomain.CFG))
                     {
                         other.IsChecked = false;
                     }
                 }
-                else if (item.Domain == 10 || item.Domain == 12)
+                else if (item.Domain == (int)RobEventLogDomain.Internal || item.Domain == (int)RobEventLogDomain.CFG)
                 {
                     // Uncheck 'All'
                     _domains[0].IsChecked = false;
@@ -191,10 +191,10 @@ namespace RobotStudio.FleetManagement.Addin.ActionUI.Irc5
             _updating = true;
             if (item.IsChecked)
             {
-                if (item.Type == -1)
+                if (item.Type == (int)RobEventLogMessageType.All)
                 {
                     // Uncheck all but 'All'
-                    foreach (var other in _types.Where(t => t.Type != -1))
+                    foreach (var other in _types.Where(t => t.Type != (int)RobEventLogMessageType.All))
                     {
                         other.IsChecked = false;
                     }
